@@ -21,11 +21,11 @@ namespace Diadoc.Api
 {
     public class DiadocApi
     {
+        private record Stored(MessageToPost Message, NonformalizedAttachment Attachment, Document Document);
+
         private static readonly List<Organization> _organizations = new();
         private static readonly Dictionary<string, string> _passwords = new();
         private static readonly HashSet<string> _tokens = new();
-        private record Stored(MessageToPost Message, NonformalizedAttachment Attachment, Document Document);
-
         private static readonly List<Stored> _documents = new();
         private static readonly HashSet<string> _deleted = new();
 
